@@ -1,0 +1,43 @@
+using System;
+
+namespace IntegracaoControlPayGate2All.Entity.Response
+{
+    /// <summary>
+    /// Capture result. On an HTTP error only message is set.
+    /// </summary>
+    public class CapturaResponse
+    {
+        public string transactionId { get; set; }
+
+        public string referenceId { get; set; }
+
+        public string description { get; set; }
+
+        public string amount { get; set; }
+        
+        public int status { get; set; }
+
+        public DateTime dtTransaction { get; set; }
+
+        public PaymentResponse payment { get; set; }
+
+        public CustomerResponse customer { get; set; }
+
+        public string postBackUrl { get; set; }
+
+        public string redirectUrl { get; set; }
+
+        /// <summary>
+        /// Filled only from a gateway error.
+        /// </summary>
+        public string message { get; set; }
+
+
+        /// <summary>
+        /// Holds the capture URL and the raw reply.
+        /// </summary>
+        public string JsonEnvio { get; set; }
+        public string JsonRetorno { get; set; }
+
+    }
+}
