@@ -4,7 +4,12 @@
 set -e
 cd "$(dirname "$0")"
 command -v pg_ctlcluster >/dev/null || { apt-get update && apt-get install -y postgresql; }
-pg_ctlcluster 15 main status >/dev/null || pg_ctlcluster 15 main start
+# A server that does not answer is started again; one killed without a stop leaves lock files
+# whose pid another process may hold by now.
+if ! pg_isready -q; then
+    rm -f /var/run/postgresql/.s.PGSQL.5432.lock
+    pg_ctlcluster 15 main restart
+fi
 sql() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtAc "$1"; }
 [ "$(sql "SELECT 1 FROM pg_roles WHERE rolname = 'jallenix'")" = 1 ] ||
     sql "CREATE ROLE jallenix LOGIN PASSWORD 'jallenix'"
