@@ -26,11 +26,7 @@ namespace IntegracaoGate2All.Tests
 
         public GatewayFixture()
         {
-            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
-            livre.Start();
-            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
-            livre.Stop();
-            Servidor = new Servidor(porta, Api, Key);
+            Servidor = new Servidor(PortaLivre(), Api, Key);
             Servidor.Iniciar();
 
             originais = Chaves.Select(c => new ParametrosConfig { parametroKey = c }.ListarFiltro())
@@ -38,6 +34,15 @@ namespace IntegracaoGate2All.Tests
             Gravar("UrlGate2All", Servidor.Endereco);
             Gravar("authenticationApi", Api);
             Gravar("authenticationKey", Key);
+        }
+
+        public static int PortaLivre()
+        {
+            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+            livre.Start();
+            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+            livre.Stop();
+            return porta;
         }
 
         /// <summary>
@@ -209,6 +214,23 @@ namespace IntegracaoGate2All.Tests
 
             Assert.Equal("transaction is voided", integracao.Captura(id).message);
             Assert.Equal("transaction already voided", integracao.Cancelamento(id).message);
+
+            // A proxy in front of the gateway answers 502 with an empty body.
+            HttpListener proxy = new HttpListener();
+            string endereco = "http://127.0.0.1:" + GatewayFixture.PortaLivre();
+            proxy.Prefixes.Add(endereco + "/");
+            proxy.Start();
+            proxy.GetContextAsync().ContinueWith(c => { c.Result.Response.StatusCode = 502; c.Result.Response.Close(); });
+            GatewayFixture.Gravar("UrlGate2All", endereco);
+            try
+            {
+                Assert.Contains("(502)", integracao.Captura(id).message);
+            }
+            finally
+            {
+                GatewayFixture.Gravar("UrlGate2All", fixture.Servidor.Endereco);
+                proxy.Stop();
+            }
         }
 
         [Fact]

@@ -147,13 +147,13 @@ namespace IntegracaoControlPayGate2All
                     {
                         StreamReader reader = new StreamReader(errorResponse);
                         String erro = reader.ReadToEnd();
-                        // If the error body is not an object with an "error" member, reading it
-                        // throws a null reference, and that is rethrown with only its message.
+                        // An error body without the "error" member is used raw, and an empty one
+                        // gives the HTTP error.
                         IntencaoErro retorno = (IntencaoErro)JsonConvert.DeserializeObject(erro, typeof(IntencaoErro));
 
                         ConsultaResponse proRetorno = new ConsultaResponse();
 
-                        proRetorno.message = retorno.error.message;
+                        proRetorno.message = retorno == null ? ex.Message : retorno.error != null ? retorno.error.message : erro;
                         throw new Exception(proRetorno.message);
                     }
                 }
@@ -212,12 +212,13 @@ namespace IntegracaoControlPayGate2All
                         StreamReader reader = new StreamReader(errorResponse);
                         String erro = reader.ReadToEnd();
                         // This error body is read as a flat object with a top-level message, not
-                        // as the nested error shape used by the other calls.
+                        // as the nested error shape used by the other calls; any other body is
+                        // used raw, and an empty one gives the HTTP error.
                         ConsultaResponse retorno = (ConsultaResponse)JsonConvert.DeserializeObject(erro, typeof(ConsultaResponse));
 
                         ConsultaRefResponse proRetorno = new ConsultaRefResponse();
 
-                        proRetorno.message = retorno.message;
+                        proRetorno.message = retorno == null ? ex.Message : retorno.message ?? erro;
                         return proRetorno;
                     }
                 }
@@ -275,13 +276,13 @@ namespace IntegracaoControlPayGate2All
                     {
                         StreamReader reader = new StreamReader(errorResponse);
                         String erro = reader.ReadToEnd();
-                        // A non-JSON or differently shaped error body makes error null here, and
-                        // the resulting exception is rethrown with its message only.
+                        // An error body without the "error" member is used raw, and an empty one
+                        // gives the HTTP error.
                         IntencaoErro retorno = (IntencaoErro)JsonConvert.DeserializeObject(erro, typeof(IntencaoErro));
 
                         CapturaResponse proRetorno = new CapturaResponse();
 
-                        proRetorno.message = retorno.error.message;
+                        proRetorno.message = retorno == null ? ex.Message : retorno.error != null ? retorno.error.message : erro;
                         return proRetorno;
                     }
                 }
@@ -292,7 +293,7 @@ namespace IntegracaoControlPayGate2All
 
         /// <summary>
         /// Voids a transaction. A gateway HTTP error is returned in message, and the raw body is
-        /// used when no nested error is present.
+        /// used when no nested error is present, or the HTTP error when the body is empty.
         /// </summary>
         public CancelamentoResponse Cancelamento(string transactionId)
         {
@@ -340,7 +341,7 @@ namespace IntegracaoControlPayGate2All
                         CancelamentoResponse proRetorno = new CancelamentoResponse();
 
                         // When the body deserializes to null, for example when it is empty,
-                        // message stays null and the caller gets an empty response.
+                        // message holds the HTTP error.
                         if (retorno != null)
                         {
                             if (retorno.error != null)
@@ -351,6 +352,10 @@ namespace IntegracaoControlPayGate2All
                             {
                                 proRetorno.message = erro;
                             }
+                        }
+                        else
+                        {
+                            proRetorno.message = ex.Message;
                         }
 
                         

@@ -3,7 +3,7 @@ using System;
 namespace IntegracaoControlPayGate2All.Entity.Response
 {
     /// <summary>
-    /// Void result. On an HTTP error only message is set, and it may be null.
+    /// Void result. On an HTTP error only message is set.
     /// </summary>
     public class CancelamentoResponse
     {
